@@ -1,0 +1,178 @@
+using System;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+[ExecuteInEditMode]
+public class KaleidoscopeInstancedRenderer : MonoBehaviour
+{
+    private MeshFilter meshFilter;
+    public Material[] materials;
+    private Material[] materialsFlip;
+    public ShadowCastingMode shadowCasting = ShadowCastingMode.On;
+    private KaleidoscopeViewer viewer;
+    private KaleidoscopeRender render;
+    private Matrix4x4[] matice;
+    private Matrix4x4[] maticeFlip;
+    int maticeCount;
+    int maticeFlipCount;
+    private void CheckMaterial()
+    {
+        if (materialsFlip == null || materialsFlip.Length != materials.Length || materialsFlip[0] == null)
+        {
+            materialsFlip = new Material[materials.Length];
+            for (int i = 0; i < materials.Length; i++)
+            {
+                Material material = materialsFlip[i] = UnityEngine.Object.Instantiate(materials[i]);
+                if (material.GetInt("_CullMode") != 0)
+                {
+                    material.SetInt("_CullMode", 1);
+                }
+            }
+        }
+    }
+
+    private void LateUpdate()
+    {
+        CheckMaterial();
+        if (meshFilter == null)
+        {
+            meshFilter = GetComponent<MeshFilter>();
+        }
+        render = KaleidoscopeRender.instance;
+        viewer = KaleidoscopeViewer.instance;
+        if (render == null || render.showOriginal || !render.isActiveAndEnabled)
+        {
+            UpdateOriginal();
+            return;
+        }
+        if (render.CheckInside(base.transform, meshFilter.sharedMesh.bounds))
+        {
+            if (render.patternType == KaleidoscopeRender.PatternType.Degree90)
+            {
+                Update90();
+            }
+            else if (render.patternType == KaleidoscopeRender.PatternType.Degree60)
+            {
+                Update60();
+            }
+        }
+    }
+
+    private void UpdateOriginal()
+    {
+        MaterialPropertyBlock mpb = new MaterialPropertyBlock();
+        mpb.SetColor("_Color", Color.white);
+        mpb.SetMatrix("_RefMatrix", Matrix4x4.zero);
+        for (int subMeshIndex = 0; subMeshIndex < materials.Length; subMeshIndex++)
+        {
+            Graphics.DrawMesh(meshFilter.sharedMesh, base.transform.localToWorldMatrix, materials[subMeshIndex], base.gameObject.layer, null, subMeshIndex, mpb);
+        }
+    }
+
+    private void Update60()
+    {
+        matice = new Matrix4x4[128];
+        maticeFlip = new Matrix4x4[128];
+        maticeCount = 0;
+        maticeFlipCount = 0;
+        int copyNumber = viewer.copyNumber;
+        Matrix4x4 refMatrix = render.transform.localToWorldMatrix * Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * ((float)Mathf.PI / 180f)), 1f, 1f) * render.radius);
+        for (int i = -copyNumber; i <= copyNumber; i++)
+        {
+            for (int j = 0; j < copyNumber * 2 - Mathf.Abs(i) + 1; j++)
+            {
+                float xVec = (float)i * Mathf.Cos(30f * ((float)Mathf.PI / 180f));
+                float yVec = (float)j - (float)copyNumber / 2f + (Mathf.Abs(i) - copyNumber) * 0.5f;
+                bool gap = (xVec + yVec) % 2f != 0f;
+                gap = true;
+                Matrix4x4[] matrix = new Matrix4x4[6] {
+                    Matrix4x4.Translate(new Vector3(xVec, 0f, yVec) * 2f * render.radius) * Matrix4x4.Scale(new Vector3(gap ? 1 : (-1), 1f, 1f)),
+                    Matrix4x4.Translate(new Vector3(xVec, 0f, yVec) * 2f * render.radius) * Matrix4x4.Rotate(Quaternion.Euler(0f, 60f, 0f)) * Matrix4x4.Scale(new Vector3(gap ? (-1) : 1, 1f, 1f)),
+                    Matrix4x4.Translate(new Vector3(xVec, 0f, yVec) * 2f * render.radius) * Matrix4x4.Rotate(Quaternion.Euler(0f, 120f, 0f)) * Matrix4x4.Scale(new Vector3(gap ? 1 : (-1), 1f, 1f)),
+                    Matrix4x4.Translate(new Vector3(xVec, 0f, yVec) * 2f * render.radius) * Matrix4x4.Rotate(Quaternion.Euler(0f, 180f, 0f)) * Matrix4x4.Scale(new Vector3(gap ? (-1) : 1, 1f, 1f)),
+                    Matrix4x4.Translate(new Vector3(xVec, 0f, yVec) * 2f * render.radius) * Matrix4x4.Rotate(Quaternion.Euler(0f, 240f, 0f)) * Matrix4x4.Scale(new Vector3(gap ? 1 : (-1), 1f, 1f)),
+                    Matrix4x4.Translate(new Vector3(xVec, 0f, yVec) * 2f * render.radius) * Matrix4x4.Rotate(Quaternion.Euler(0f, 300f, 0f)) * Matrix4x4.Scale(new Vector3(gap ? (-1) : 1, 1f, 1f))
+                };
+                for (int n = 0; n < matrix.Length; n++)
+                {
+                    Matrix4x4 newMatrix = render.transform.localToWorldMatrix * matrix[n];
+                    if (newMatrix.m00 * newMatrix.m11 * newMatrix.m22 < 0f)
+                    {
+                        maticeFlip[maticeFlipCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
+                        maticeFlipCount++;
+                    }
+                    else
+                    {
+                        matice[maticeCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
+                        maticeCount++;
+                    }
+                }
+            }
+        }
+        for (int i2 = 0; i2 < materials.Length; i2++)
+        {
+            MaterialPropertyBlock mpb2 = new MaterialPropertyBlock();
+            mpb2.SetColor("_Color", render.color1);
+            mpb2.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i2, materials[i2], matice, maticeCount, mpb2, shadowCasting, receiveShadows: true, base.gameObject.layer);
+        }
+        for (int j2 = 0; j2 < materialsFlip.Length; j2++)
+        {
+            MaterialPropertyBlock mpb3 = new MaterialPropertyBlock();
+            mpb3.SetColor("_Color", render.color2);
+            mpb3.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, j2, materialsFlip[j2], maticeFlip, maticeFlipCount, mpb3, shadowCasting, receiveShadows: true, base.gameObject.layer);
+        }
+    }
+
+    private void Update90()
+    {
+        matice = new Matrix4x4[128];
+        maticeFlip = new Matrix4x4[128];
+        maticeCount = 0;
+        maticeFlipCount = 0;
+        int copyNumber = viewer.copyNumber;
+        Matrix4x4 refMatrix = render.transform.localToWorldMatrix * Matrix4x4.Scale(Vector3.one * render.radius);
+        for (int i = -copyNumber; i <= copyNumber; i++)
+        {
+            for (int j = -copyNumber; j <= copyNumber; j++)
+            {
+                bool gap1 = (i + j) % 2 == 0;
+                Matrix4x4[] matrix = new Matrix4x4[4]{
+                    Matrix4x4.Translate(new Vector3(i, 0f, j) * 2f * render.radius) * Matrix4x4.Scale(new Vector3(gap1 ? 1 : (-1), 1f, 1f)),
+                    Matrix4x4.Translate(new Vector3(i, 0f, j) * 2f * render.radius) * Matrix4x4.Rotate(Quaternion.Euler(0f, 90f, 0f)) * Matrix4x4.Scale(new Vector3(gap1 ? (-1) : 1,1f,1f)),
+                    Matrix4x4.Translate(new Vector3(i, 0f, j) * 2f * render.radius) * Matrix4x4.Rotate(Quaternion.Euler(0f, 180f, 0f)) * Matrix4x4.Scale(new Vector3(gap1 ? 1 : (-1), 1f, 1f)),
+                    Matrix4x4.Translate(new Vector3(i, 0f, j) * 2f * render.radius) * Matrix4x4.Rotate(Quaternion.Euler(0f, 270f, 0f)) * Matrix4x4.Scale(new Vector3(gap1 ? (-1) : 1, 1f, 1f)) };
+                MaterialPropertyBlock mpb = new MaterialPropertyBlock();
+                for (int n = 0; n < matrix.Length; n++)
+                {
+                    Matrix4x4 newMatrix = render.transform.localToWorldMatrix * matrix[n];
+                    if (newMatrix.m00 * newMatrix.m11 * newMatrix.m22 < 0f)
+                    {
+                        maticeFlip[maticeFlipCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
+                        maticeFlipCount++;
+                    }
+                    else
+                    {
+                        matice[maticeCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
+                        maticeCount++;
+                    }
+                }
+            }
+        }
+        for (int i2 = 0; i2 < materials.Length; i2++)
+        {
+            MaterialPropertyBlock mpb2 = new MaterialPropertyBlock();
+            mpb2.SetColor("_Color", render.color1);
+            mpb2.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i2, materials[i2], matice, maticeCount, mpb2, shadowCasting, receiveShadows: true, base.gameObject.layer);
+        }
+        for (int j2 = 0; j2 < materialsFlip.Length; j2++)
+        {
+            MaterialPropertyBlock mpb3 = new MaterialPropertyBlock();
+            mpb3.SetColor("_Color", render.color2);
+            mpb3.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, j2, materialsFlip[j2], maticeFlip, maticeFlipCount, mpb3, shadowCasting, receiveShadows: true, base.gameObject.layer);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+public class KaleidoscopePhysics
+{
+    public static bool HitTest(Vector3 position, int layers, float radius = 0.1f)
+    {
+        KaleidoscopeRender render = KaleidoscopeRender.instance;
+        Vector3 locatePos = render.transform.InverseTransformPoint(RepeatMath.GetPositionInReal(position));
+        bool flag = false;
+        Matrix4x4 renderBounder = Matrix4x4.identity;
+        Matrix4x4 matrix;
+        if (render.patternType == KaleidoscopeRender.PatternType.Degree60)
+        {
+            matrix = Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * ((float)Mathf.PI / 180f)), 1f, 1f) * render.radius);
+            renderBounder = matrix.inverse;
+        }
+        else if (render.patternType == KaleidoscopeRender.PatternType.Degree90)
+        {
+            matrix = Matrix4x4.Scale(Vector3.one * render.radius);
+            renderBounder = matrix.inverse;
+        }
+        foreach (Matrix4x4 item in render.GetBaseMatice())
+        {
+            matrix = item.inverse;
+            Vector3 pt = matrix.MultiplyPoint(locatePos);
+            Vector3 sb = renderBounder.MultiplyPoint(pt);
+            if (!(sb.z > 1f || Mathf.Abs(sb.x) > sb.z))
+            {
+                Collider[] hits = Physics.OverlapSphere(render.transform.TransformPoint(pt), radius, layers);
+                flag |= (hits.Length != 0);
+            }
+        }
+        return flag;
+    }
+}
