@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class RepeatRendererBase : MonoBehaviour
+{
+    public Material[] materials;
+    public MaterialPropertyBlock materialPropertyBlock;
+}
