@@ -28,5 +28,6 @@ public class AshParticle : MonoBehaviour
     private void LateUpdate()
     {
         Vector3 offsetByPlayer = camera.transform.position - camera.transform.forward / camera.transform.forward.y * (camera.transform.position.y - cachePos.y);
+        particleSystem.transform.position = offsetByPlayer;
     }
 }

@@ -74,6 +74,9 @@ public class KaleidoscopeCapsuleCollider : MonoBehaviour
     }
     public static void DrawWireCapsule(Vector3 p1, Vector3 p2, float radius)
     {
-
+        Gizmos.DrawWireSphere(p1, radius);
+        Gizmos.DrawWireSphere(p2, radius);
+        foreach (Vector3 side in new Vector3[] { Vector3.right, -Vector3.right, Vector3.forward, -Vector3.forward })
+            Gizmos.DrawLine(p1 + side * radius, p2 + side * radius);
     }
 }

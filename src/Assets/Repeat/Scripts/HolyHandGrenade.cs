@@ -40,7 +40,7 @@ public class HolyHandGrenade : MonoBehaviour
             yield return null;
             Vector3 p = RepeatMath.GetPositionInReal(transform.position + dir * Time.deltaTime);
             transform.position = p;
-            display.rotation = Quaternion.AngleAxis(Time.deltaTime * 360f, axis) * transform.rotation;
+            display.rotation = Quaternion.AngleAxis(Time.deltaTime * 360f, axis) * display.rotation;
         }
         if (!KaleidoscopeRender.instance.isActiveAndEnabled) yield break;
         explosionSFX.transform.parent = null;
