@@ -92,7 +92,7 @@ public static class Scenes
         collider.center = new Vector3(0f, 1f, 0f);
         collider.cullLayer = 1 << WallLayer;
         go.AddComponent<RepeatHitCapsule>().radius = hitRadius;
-        var model = Make("Model", go.transform, layer);
+        var model = Make(name + " Model", go.transform, layer);
         var animator = model.AddComponent<Animator>();
         animator.Play("idle");
         animator.Play("null", 1);
