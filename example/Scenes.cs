@@ -21,7 +21,10 @@ public static class Scenes
     static GameObject Make(string name, Transform parent = null, int layer = 0)
     {
         var go = new GameObject(name) { layer = layer };
-        if (parent != null) go.transform.parent = parent;
+        if (parent == null) return go;
+        go.transform.parent = parent;
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localRotation = Quaternion.identity;
         return go;
     }
 
