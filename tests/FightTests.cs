@@ -4,15 +4,6 @@ using Xunit;
 
 public class FightTests : GameTest
 {
-    // The Game scene with the fight's flow and the keyboard held still.
-    static PlayerCharacter QuietGame()
-    {
-        Play("Game");
-        GameMain.instance.enabled = false;
-        Find<PlayerController>().enabled = false;
-        return GameMain.instance.player;
-    }
-
     [Fact]
     public void HoldingTheButtonFiresEveryPeriodWhileMpLasts()
     {

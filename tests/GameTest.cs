@@ -21,6 +21,15 @@ public abstract class GameTest
         Host.Wake();
     }
 
+    // The Game scene with the fight's flow and the keyboard held still.
+    protected static PlayerCharacter QuietGame()
+    {
+        Play("Game");
+        GameMain.instance.enabled = false;
+        Find<PlayerController>().enabled = false;
+        return GameMain.instance.player;
+    }
+
     protected static T Find<T>() where T : Component => Object.FindObjectsOfType<T>().First();
 
     protected static void Near(Vector3 expected, Vector3 actual, float within = 0.01f) =>
