@@ -15,9 +15,12 @@ public static class BulletSystem {
     if (source.usePool && source.pool == null) {
       source.pool = new Pool<object>();
     }
-    if (source.usePool && source.pool.Count > 0) {
+    // A pooled bullet that a scene load destroyed is dropped.
+    while (source.usePool && source.pool.Count > 0 && bullet == null) {
       bullet = (T)source.pool[source.pool.Count - 1];
       source.pool.RemoveAt(source.pool.Count - 1);
+    }
+    if (bullet) {
       bullet.gameObject.SetActive(true);
     } else {
       bullet = Object.Instantiate(source);
