@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class RepeatMath
+public static class RepeatMath
 {
     /// <summary>
     /// The two periods of the pattern, in the render's local space.
