@@ -32,10 +32,17 @@ public class FightTests : GameTest
         };
         ScheduledBullet bullet = BulletSystem.Shoot(source, new Vector3(5f, 0.5f, -12f));
         bullet.transform.forward = Vector3.forward;
+        Time.timeScale = 0f;
+        Host.Run(30);
+        Near(new Vector3(5f, 0.5f, -12f), bullet.transform.position);
+        Time.timeScale = 1f;
         Host.Run(13);
         Near(new Vector3(-15f, 0.5f, -2f), bullet.transform.position);
         Assert.Equal(1, bullet.stepIndex);
-        Host.Run(10);
+        // Steps of 10 and 5 fixed frames: 15 x 0.02 s, 18 frames at 60 a second.
+        Host.Run(4);
+        Assert.True(bullet.gameObject.activeSelf);
+        Host.Frame();
         Assert.False(bullet.gameObject.activeSelf);
         Near(Vector3.right, bullet.transform.forward);
         Assert.Same(bullet, BulletSystem.Shoot(source, Vector3.zero));

@@ -166,8 +166,9 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             foreach (Behaviour b in Running(false))
                 if (!b.started && b.isActiveAndEnabled) { b.started = true; Send(b, "Start"); }
+            fixedTime += Time.deltaTime;
             Time.inFixedStep = true;
-            for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime)
+            for (; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime)
             {
                 foreach (Behaviour b in Running()) if (b.isActiveAndEnabled) Send(b, "FixedUpdate");
                 CheckTriggers();
