@@ -15,6 +15,7 @@ public class PlayerScheduledShooter : PlayerWeapon
         if (!keyDown && main.mp > mpCost)
         {
             Shoot();
+            timer = period;
         }
         base.KeyDown();
     }

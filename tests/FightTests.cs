@@ -12,9 +12,15 @@ public class FightTests : GameTest
         player.mpRecoverTime = float.MaxValue;
         AudioSource shot = Find<PlayerScheduledShooter>().shootSounds[0];
         Input.SetMouseButton(0, true);
+        Host.Frame();
+        Input.SetMouseButton(0, false);
+        Host.Run(30);
+        Assert.Equal(1, shot.playCount);
+        Assert.Equal(9.8f, player.mp, 3);
+        Input.SetMouseButton(0, true);
         Host.Run(60);
-        Assert.InRange(shot.playCount, 4, 6);
-        Assert.Equal(10f - 0.2f * shot.playCount, player.mp, 3);
+        Assert.Equal(5, shot.playCount);
+        Assert.Equal(9f, player.mp, 3);
         player.ConsumeMP(player.mp - 0.5f);
         Host.Run(60);
         Assert.Equal(0.1f, player.mp, 3);
