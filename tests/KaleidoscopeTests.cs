@@ -77,6 +77,13 @@ public class KaleidoscopeTests : GameTest
 
     static DrawCall[] Drawn(string mesh) => Graphics.calls.Where(c => c.mesh != null && c.mesh.name == mesh).ToArray();
 
+    // The floor's shader shows a copy where its mask puts the point in the base triangle.
+    static bool Masks(DrawCall c, Vector3 p)
+    {
+        Vector3 q = ((Matrix4x4)c.properties["_MaskMatrix"]).MultiplyPoint(p);
+        return q.z <= 1f && Mathf.Abs(q.x) <= q.z;
+    }
+
     [Fact]
     public void EveryCopyIsDrawnWithItsHitColourAndFace()
     {
@@ -98,7 +105,17 @@ public class KaleidoscopeTests : GameTest
         KaleidoscopeRender.instance.patternType = Pattern.Degree60;
         Host.Frame();
         Assert.Equal(114, Drawn("Wall").Length);
-        Assert.Equal(114, Drawn("Floor").Length);
+        DrawCall[] floor = Drawn("Floor");
+        Assert.Equal(114, floor.Length);
+        // Each floor copy is one of the real field's 6 triangles moved by a period, and the masks cover each floor point once.
+        Matrix4x4[] triangles = KaleidoscopeRender.instance.GetBaseMatice();
+        Vector3 a = new Vector3(1f, 0f, 8f), b = new Vector3(-2f, 0f, 6f);
+        Assert.All(floor, c => Assert.Contains(triangles, t =>
+            Vector3.Distance(RepeatMath.GetPositionInReal(c.matrix.MultiplyPoint(a)), t.MultiplyPoint(a)) < 0.01f
+            && Vector3.Distance(RepeatMath.GetPositionInReal(c.matrix.MultiplyPoint(b)), t.MultiplyPoint(b)) < 0.01f));
+        for (float x = -23.5f; x < 24f; x += 2f)
+            for (float z = -23.7f; z < 24f; z += 2f)
+                Assert.Equal(1, floor.Count(c => Masks(c, new Vector3(x, 0f, z))));
 
         KaleidoscopeRender.instance.showOriginal = true;
         Host.Frame();

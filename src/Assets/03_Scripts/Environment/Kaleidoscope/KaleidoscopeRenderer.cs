@@ -46,10 +46,10 @@ public class KaleidoscopeRenderer : MonoBehaviour
         for (int i = -loop; i <= loop; i++)
             for (int j = 0; j < loop * 2 - Mathf.Abs(i) + 1; j++)
             {
-                float x = i * Mathf.Cos(Mathf.PI * 60f / 180f);
-                float y = j + (Mathf.Abs(i) - loop) * 0.5f;
+                float x = i * Mathf.Cos(Mathf.PI * 30f / 180f);
+                float y = j - loop / 2f + (Mathf.Abs(i) - loop) * 0.5f;
 
-                bool flip = false;
+                bool flip = true;
                 var matrices = new Matrix4x4[]{
                 Matrix4x4.Translate(new Vector3(x, 0, y) * 2 * render.radius)*Matrix4x4.Scale(new Vector3(flip?1:-1,1,1)),
                 Matrix4x4.Translate(new Vector3(x, 0, y) * 2 * render.radius)*Matrix4x4.Rotate(Quaternion.Euler(0,60,0))*Matrix4x4.Scale(new Vector3(flip?-1:1,1,1)),
@@ -59,7 +59,7 @@ public class KaleidoscopeRenderer : MonoBehaviour
                 Matrix4x4.Translate(new Vector3(x, 0, y) * 2 * render.radius)*Matrix4x4.Rotate(Quaternion.Euler(0,300,0))*Matrix4x4.Scale(new Vector3(flip?-1:1,1,1)),
             };
 
-                var fix = Matrix4x4.Scale(new Vector3(Mathf.Tan(Mathf.PI * 60f / 180), 1, 1) * render.radius);
+                var fix = Matrix4x4.Scale(new Vector3(Mathf.Tan(Mathf.PI * 30f / 180), 1, 1) * render.radius);
                 var pros = new MaterialPropertyBlock();
 
                 for (int k = 0; k < matrices.Length; k++)
