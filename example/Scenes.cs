@@ -212,7 +212,7 @@ public static class Scenes
         boss.phases = new EnemyPhase[] { simple, arc, jump, grenade };
         foreach (EnemyPhase phase in boss.phases)
         {
-            phase.hpMax = 3;
+            phase.hpMax = 10;
             phase.enabled = false;
         }
 

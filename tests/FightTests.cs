@@ -145,7 +145,13 @@ public class FightTests : GameTest
             Assert.Equal(phase, boss.phase);
             Assert.False(boss.phases[phase].enabled);
             Assert.Equal("panic", boss.face.renderer.materials[1].GetTexture("_MainTex").name);
-            Host.Run(62);
+            // Hits that land during the panic do not move the boss on.
+            boss.hp = 0;
+            Host.Frame();
+            Assert.Equal(phase, boss.phase);
+            Assert.False(boss.isDefeated);
+            boss.hp = 1;
+            Host.Run(61);
             Assert.True(boss.phases[phase].enabled);
         }
         var grenade = (GrenadePhase)boss.phases[3];

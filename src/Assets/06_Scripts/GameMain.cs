@@ -27,7 +27,7 @@ public class GameMain : MonoBehaviour {
   }
 
   void Update() {
-    if (boss.isDefeated || boss.hp > 0) {
+    if (boss.isDefeated || boss.hp > 0 || !boss.phases[boss.phase].enabled) {
       return;
     }
     if (boss.phase + 1 < boss.phases.Length) {
