@@ -71,8 +71,8 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
 
     private void Update60()
     {
-        matice = new Matrix4x4[128];
-        maticeFlip = new Matrix4x4[128];
+        matice = new Matrix4x4[6 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
+        maticeFlip = new Matrix4x4[6 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
         maticeCount = 0;
         maticeFlipCount = 0;
         int copyNumber = viewer.copyNumber;
@@ -127,8 +127,8 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
 
     private void Update90()
     {
-        matice = new Matrix4x4[128];
-        maticeFlip = new Matrix4x4[128];
+        matice = new Matrix4x4[4 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
+        maticeFlip = new Matrix4x4[4 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
         maticeCount = 0;
         maticeFlipCount = 0;
         int copyNumber = viewer.copyNumber;

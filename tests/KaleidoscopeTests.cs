@@ -116,6 +116,15 @@ public class KaleidoscopeTests : GameTest
         for (float x = -23.5f; x < 24f; x += 2f)
             for (float z = -23.7f; z < 24f; z += 2f)
                 Assert.Equal(1, floor.Count(c => Masks(c, new Vector3(x, 0f, z))));
+        Assert.False(GL.invertCulling);
+
+        // A viewer that sees farther gets every copy in both patterns.
+        KaleidoscopeViewer.instance.copyNumber = 4;
+        Host.Frame();
+        Assert.Equal(366, Drawn("Wall").Length);
+        KaleidoscopeRender.instance.patternType = Pattern.Degree90;
+        Host.Frame();
+        Assert.Equal(324, Drawn("Wall").Length);
 
         KaleidoscopeRender.instance.showOriginal = true;
         Host.Frame();

@@ -78,6 +78,7 @@ public class KaleidoscopeRenderer : MonoBehaviour
                         Graphics.DrawMesh(meshFilter.sharedMesh, matrices[k] * transform.localToWorldMatrix, setting[l], gameObject.layer, null, l, pros);
                 }
             }
+        GL.invertCulling = false;
     }
 
     void Update90()
