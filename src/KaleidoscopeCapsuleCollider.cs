@@ -34,7 +34,7 @@ public class KaleidoscopeCapsuleCollider : MonoBehaviour
             renderBounder = (Matrix4x4.Scale(Vector3.one * render.radius)).inverse;
         }
         test = new List<Vector3>();
-        foreach (var item in render.GetBaseMatice())
+        foreach (var item in render.GetBaseMatrices())
         {
             Vector3 pt = item.inverse.MultiplyPoint(localPos);
             Vector3 sb = renderBounder.MultiplyPoint(pt);

@@ -11,10 +11,10 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
     public ShadowCastingMode shadowCasting = ShadowCastingMode.On;
     private KaleidoscopeViewer viewer;
     private KaleidoscopeRender render;
-    private Matrix4x4[] matice;
-    private Matrix4x4[] maticeFlip;
-    int maticeCount;
-    int maticeFlipCount;
+    private Matrix4x4[] matrices;
+    private Matrix4x4[] matricesFlip;
+    int matricesCount;
+    int matricesFlipCount;
     private void CheckMaterial()
     {
         if (materialsFlip == null || materialsFlip.Length != materials.Length || materialsFlip[0] == null)
@@ -71,10 +71,10 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
 
     private void Update60()
     {
-        matice = new Matrix4x4[6 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
-        maticeFlip = new Matrix4x4[6 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
-        maticeCount = 0;
-        maticeFlipCount = 0;
+        matrices = new Matrix4x4[6 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
+        matricesFlip = new Matrix4x4[6 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
+        matricesCount = 0;
+        matricesFlipCount = 0;
         int copyNumber = viewer.copyNumber;
         Matrix4x4 refMatrix = render.transform.localToWorldMatrix * Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * ((float)Mathf.PI / 180f)), 1f, 1f) * render.radius);
         for (int i = -copyNumber; i <= copyNumber; i++)
@@ -98,13 +98,13 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
                     Matrix4x4 newMatrix = render.transform.localToWorldMatrix * matrix[n];
                     if (newMatrix.m00 * newMatrix.m11 * newMatrix.m22 < 0f)
                     {
-                        maticeFlip[maticeFlipCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
-                        maticeFlipCount++;
+                        matricesFlip[matricesFlipCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
+                        matricesFlipCount++;
                     }
                     else
                     {
-                        matice[maticeCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
-                        maticeCount++;
+                        matrices[matricesCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
+                        matricesCount++;
                     }
                 }
             }
@@ -114,23 +114,23 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
             MaterialPropertyBlock mpb2 = new MaterialPropertyBlock();
             mpb2.SetColor("_Color", render.color1);
             mpb2.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
-            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i2, materials[i2], matice, maticeCount, mpb2, shadowCasting, receiveShadows: true, base.gameObject.layer);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i2, materials[i2], matrices, matricesCount, mpb2, shadowCasting, receiveShadows: true, base.gameObject.layer);
         }
         for (int j2 = 0; j2 < materialsFlip.Length; j2++)
         {
             MaterialPropertyBlock mpb3 = new MaterialPropertyBlock();
             mpb3.SetColor("_Color", render.color2);
             mpb3.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
-            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, j2, materialsFlip[j2], maticeFlip, maticeFlipCount, mpb3, shadowCasting, receiveShadows: true, base.gameObject.layer);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, j2, materialsFlip[j2], matricesFlip, matricesFlipCount, mpb3, shadowCasting, receiveShadows: true, base.gameObject.layer);
         }
     }
 
     private void Update90()
     {
-        matice = new Matrix4x4[4 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
-        maticeFlip = new Matrix4x4[4 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
-        maticeCount = 0;
-        maticeFlipCount = 0;
+        matrices = new Matrix4x4[4 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
+        matricesFlip = new Matrix4x4[4 * (2 * viewer.copyNumber + 1) * (2 * viewer.copyNumber + 1)];
+        matricesCount = 0;
+        matricesFlipCount = 0;
         int copyNumber = viewer.copyNumber;
         Matrix4x4 refMatrix = render.transform.localToWorldMatrix * Matrix4x4.Scale(Vector3.one * render.radius);
         for (int i = -copyNumber; i <= copyNumber; i++)
@@ -149,13 +149,13 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
                     Matrix4x4 newMatrix = render.transform.localToWorldMatrix * matrix[n];
                     if (newMatrix.m00 * newMatrix.m11 * newMatrix.m22 < 0f)
                     {
-                        maticeFlip[maticeFlipCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
-                        maticeFlipCount++;
+                        matricesFlip[matricesFlipCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
+                        matricesFlipCount++;
                     }
                     else
                     {
-                        matice[maticeCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
-                        maticeCount++;
+                        matrices[matricesCount] = newMatrix * render.transform.worldToLocalMatrix * base.transform.localToWorldMatrix;
+                        matricesCount++;
                     }
                 }
             }
@@ -165,14 +165,14 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
             MaterialPropertyBlock mpb2 = new MaterialPropertyBlock();
             mpb2.SetColor("_Color", render.color1);
             mpb2.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
-            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i2, materials[i2], matice, maticeCount, mpb2, shadowCasting, receiveShadows: true, base.gameObject.layer);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i2, materials[i2], matrices, matricesCount, mpb2, shadowCasting, receiveShadows: true, base.gameObject.layer);
         }
         for (int j2 = 0; j2 < materialsFlip.Length; j2++)
         {
             MaterialPropertyBlock mpb3 = new MaterialPropertyBlock();
             mpb3.SetColor("_Color", render.color2);
             mpb3.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
-            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, j2, materialsFlip[j2], maticeFlip, maticeFlipCount, mpb3, shadowCasting, receiveShadows: true, base.gameObject.layer);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, j2, materialsFlip[j2], matricesFlip, matricesFlipCount, mpb3, shadowCasting, receiveShadows: true, base.gameObject.layer);
         }
     }
 }

@@ -18,7 +18,7 @@ public class KaleidoscopePhysics
             matrix = Matrix4x4.Scale(Vector3.one * render.radius);
             renderBounder = matrix.inverse;
         }
-        foreach (Matrix4x4 item in render.GetBaseMatice())
+        foreach (Matrix4x4 item in render.GetBaseMatrices())
         {
             matrix = item.inverse;
             Vector3 pt = matrix.MultiplyPoint(locatePos);

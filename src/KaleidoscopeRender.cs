@@ -21,23 +21,23 @@ public class KaleidoscopeRender : MonoBehaviour
     /// <summary>
     /// The matrices, in local space, that carry the base triangle onto each triangle of the real field.
     /// </summary>
-    public Matrix4x4[] GetBaseMatice()
+    public Matrix4x4[] GetBaseMatrices()
     {
-        List<Matrix4x4> matice = new List<Matrix4x4>();
+        List<Matrix4x4> matrices = new List<Matrix4x4>();
         if (patternType == PatternType.Degree60)
         {
             for (int k = 0; k < 6; k++)
-                matice.Add(Matrix4x4.Rotate(Quaternion.Euler(0f, 60f * k, 0f)) * Matrix4x4.Scale(new Vector3(k % 2 == 0 ? 1 : (-1), 1f, 1f)));
-            return matice.ToArray();
+                matrices.Add(Matrix4x4.Rotate(Quaternion.Euler(0f, 60f * k, 0f)) * Matrix4x4.Scale(new Vector3(k % 2 == 0 ? 1 : (-1), 1f, 1f)));
+            return matrices.ToArray();
         }
         // The 4 triangles of cell (0, 0), then the triangle of each neighbouring cell that faces the centre.
         for (int k = 0; k < 4; k++)
-            matice.Add(Cell90(0, 0, k));
-        matice.Add(Cell90(1, 0, 3));
-        matice.Add(Cell90(-1, 0, 1));
-        matice.Add(Cell90(0, 1, 2));
-        matice.Add(Cell90(0, -1, 0));
-        return matice.ToArray();
+            matrices.Add(Cell90(0, 0, k));
+        matrices.Add(Cell90(1, 0, 3));
+        matrices.Add(Cell90(-1, 0, 1));
+        matrices.Add(Cell90(0, 1, 2));
+        matrices.Add(Cell90(0, -1, 0));
+        return matrices.ToArray();
     }
 
     private Matrix4x4 Cell90(int i, int j, int k)

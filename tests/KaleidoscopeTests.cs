@@ -52,9 +52,9 @@ public class KaleidoscopeTests : GameTest
         foreach (Pattern pattern in new[] { Pattern.Degree90, Pattern.Degree60 })
         {
             KaleidoscopeRender.instance.patternType = pattern;
-            Matrix4x4[] matice = KaleidoscopeRender.instance.GetBaseMatice();
-            Assert.Equal(pattern == Pattern.Degree90 ? 8 : 6, matice.Length);
-            foreach (Matrix4x4 m in matice)
+            Matrix4x4[] matrices = KaleidoscopeRender.instance.GetBaseMatrices();
+            Assert.Equal(pattern == Pattern.Degree90 ? 8 : 6, matrices.Length);
+            foreach (Matrix4x4 m in matrices)
             {
                 capsule.MoveTo(m.MultiplyPoint(new Vector3(0f, 0f, 5.2f)));
                 Near(m.MultiplyPoint(new Vector3(0f, 0f, 5f)), capsule.transform.position, 0.02f);
@@ -108,7 +108,7 @@ public class KaleidoscopeTests : GameTest
         DrawCall[] floor = Drawn("Floor");
         Assert.Equal(114, floor.Length);
         // Each floor copy is one of the real field's 6 triangles moved by a period, and the masks cover each floor point once.
-        Matrix4x4[] triangles = KaleidoscopeRender.instance.GetBaseMatice();
+        Matrix4x4[] triangles = KaleidoscopeRender.instance.GetBaseMatrices();
         Vector3 a = new Vector3(1f, 0f, 8f), b = new Vector3(-2f, 0f, 6f);
         Assert.All(floor, c => Assert.Contains(triangles, t =>
             Vector3.Distance(RepeatMath.GetPositionInReal(c.matrix.MultiplyPoint(a)), t.MultiplyPoint(a)) < 0.01f
