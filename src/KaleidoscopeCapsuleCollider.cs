@@ -27,7 +27,7 @@ public class KaleidoscopeCapsuleCollider : MonoBehaviour
         Matrix4x4 renderBounder = Matrix4x4.identity;
         if (render.patternType == KaleidoscopeRender.PatternType.Degree60)
         {
-            renderBounder = (Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * ((float)Mathf.PI / 180f)), 1f, 1f) * render.radius)).inverse;
+            renderBounder = (Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * Mathf.Deg2Rad), 1f, 1f) * render.radius)).inverse;
         }
         else if (render.patternType == KaleidoscopeRender.PatternType.Degree90)
         {

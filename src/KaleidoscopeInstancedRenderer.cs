@@ -76,13 +76,13 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
         matricesCount = 0;
         matricesFlipCount = 0;
         int copyNumber = viewer.copyNumber;
-        Matrix4x4 refMatrix = render.transform.localToWorldMatrix * Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * ((float)Mathf.PI / 180f)), 1f, 1f) * render.radius);
+        Matrix4x4 refMatrix = render.transform.localToWorldMatrix * Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * Mathf.Deg2Rad), 1f, 1f) * render.radius);
         for (int i = -copyNumber; i <= copyNumber; i++)
         {
             for (int j = 0; j < copyNumber * 2 - Mathf.Abs(i) + 1; j++)
             {
-                float xVec = (float)i * Mathf.Cos(30f * ((float)Mathf.PI / 180f));
-                float yVec = (float)j - (float)copyNumber / 2f + (Mathf.Abs(i) - copyNumber) * 0.5f;
+                float xVec = i * Mathf.Cos(30f * Mathf.Deg2Rad);
+                float yVec = j - copyNumber / 2f + (Mathf.Abs(i) - copyNumber) * 0.5f;
                 bool gap = (xVec + yVec) % 2f != 0f;
                 gap = true;
                 Matrix4x4[] matrix = new Matrix4x4[6] {

@@ -7,21 +7,17 @@ public class KaleidoscopePhysics
         Vector3 locatePos = render.transform.InverseTransformPoint(RepeatMath.GetPositionInReal(position));
         bool flag = false;
         Matrix4x4 renderBounder = Matrix4x4.identity;
-        Matrix4x4 matrix;
         if (render.patternType == KaleidoscopeRender.PatternType.Degree60)
         {
-            matrix = Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * ((float)Mathf.PI / 180f)), 1f, 1f) * render.radius);
-            renderBounder = matrix.inverse;
+            renderBounder = Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * Mathf.Deg2Rad), 1f, 1f) * render.radius).inverse;
         }
         else if (render.patternType == KaleidoscopeRender.PatternType.Degree90)
         {
-            matrix = Matrix4x4.Scale(Vector3.one * render.radius);
-            renderBounder = matrix.inverse;
+            renderBounder = Matrix4x4.Scale(Vector3.one * render.radius).inverse;
         }
         foreach (Matrix4x4 item in render.GetBaseMatrices())
         {
-            matrix = item.inverse;
-            Vector3 pt = matrix.MultiplyPoint(locatePos);
+            Vector3 pt = item.inverse.MultiplyPoint(locatePos);
             Vector3 sb = renderBounder.MultiplyPoint(pt);
             if (!(sb.z > 1f || Mathf.Abs(sb.x) > sb.z))
             {

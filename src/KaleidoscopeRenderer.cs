@@ -46,7 +46,7 @@ public class KaleidoscopeRenderer : MonoBehaviour
         for (int i = -loop; i <= loop; i++)
             for (int j = 0; j < loop * 2 - Mathf.Abs(i) + 1; j++)
             {
-                float x = i * Mathf.Cos(Mathf.PI * 30f / 180f);
+                float x = i * Mathf.Cos(30f * Mathf.Deg2Rad);
                 float y = j - loop / 2f + (Mathf.Abs(i) - loop) * 0.5f;
 
                 bool flip = true;
@@ -59,7 +59,7 @@ public class KaleidoscopeRenderer : MonoBehaviour
                 Matrix4x4.Translate(new Vector3(x, 0, y) * 2 * render.radius)*Matrix4x4.Rotate(Quaternion.Euler(0,300,0))*Matrix4x4.Scale(new Vector3(flip?-1:1,1,1)),
             };
 
-                var fix = Matrix4x4.Scale(new Vector3(Mathf.Tan(Mathf.PI * 30f / 180), 1, 1) * render.radius);
+                var fix = Matrix4x4.Scale(new Vector3(Mathf.Tan(30f * Mathf.Deg2Rad), 1, 1) * render.radius);
                 var pros = new MaterialPropertyBlock();
 
                 for (int k = 0; k < matrices.Length; k++)

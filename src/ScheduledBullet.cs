@@ -44,7 +44,7 @@ public class ScheduledBullet : Bullet
             {
                 Vector3 localSpeed = step.values[valueIndex];
                 localSpeed.y = 0f;
-                localSpeed *= Mathf.Sin(((float)Mathf.PI * 2f) * (float)stepFrame / step.values[valueIndex].y);
+                localSpeed *= Mathf.Sin(Mathf.PI * 2f * stepFrame / step.values[valueIndex].y);
                 base.transform.position += base.transform.rotation * (localSpeed * Time.fixedDeltaTime);
                 valueIndex++;
                 continue;
@@ -53,7 +53,7 @@ public class ScheduledBullet : Bullet
             {
                 Vector3 localSpeed2 = step.values[valueIndex];
                 localSpeed2.y = 0f;
-                localSpeed2 *= Mathf.Sin(((float)Mathf.PI * 2f) * (float)stepFrame / step.values[valueIndex].y);
+                localSpeed2 *= Mathf.Sin(Mathf.PI * 2f * stepFrame / step.values[valueIndex].y);
                 base.transform.position += localSpeed2 * Time.fixedDeltaTime;
                 valueIndex++;
             }
