@@ -75,11 +75,11 @@ public class BossOliva : BossBase {
     var alts = RepeatMath.GetPositionAlternatives(GameMain.instance.player.transform.position);
     float closestDis = float.MaxValue;
     Vector3 closest = b;
-    foreach (var a2 in alts) {
-      float dis = Vector3.Distance(transform.position, a2);
+    foreach (var alt in alts) {
+      float dis = Vector3.Distance(transform.position, alt);
       if (closestDis > dis) {
         closestDis = dis;
-        closest = a2;
+        closest = alt;
       }
     }
     return closest;

@@ -37,8 +37,8 @@ public class KaleidoscopeCapsuleCollider : MonoBehaviour
         foreach (var item in render.GetBaseMatrices())
         {
             Vector3 pt = item.inverse.MultiplyPoint(localPos);
-            Vector3 sb = renderBounder.MultiplyPoint(pt);
-            if (sb.z > 1f || Mathf.Abs(sb.x) > sb.z)
+            Vector3 unitPoint = renderBounder.MultiplyPoint(pt);
+            if (unitPoint.z > 1f || Mathf.Abs(unitPoint.x) > unitPoint.z)
             {
                 continue;
             }

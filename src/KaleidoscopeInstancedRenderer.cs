@@ -109,19 +109,19 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
                 }
             }
         }
-        for (int i2 = 0; i2 < materials.Length; i2++)
+        for (int i = 0; i < materials.Length; i++)
         {
-            MaterialPropertyBlock mpb2 = new MaterialPropertyBlock();
-            mpb2.SetColor("_Color", render.color1);
-            mpb2.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
-            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i2, materials[i2], matrices, matricesCount, mpb2, shadowCasting, receiveShadows: true, base.gameObject.layer);
+            MaterialPropertyBlock mpb = new MaterialPropertyBlock();
+            mpb.SetColor("_Color", render.color1);
+            mpb.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i, materials[i], matrices, matricesCount, mpb, shadowCasting, receiveShadows: true, base.gameObject.layer);
         }
-        for (int j2 = 0; j2 < materialsFlip.Length; j2++)
+        for (int i = 0; i < materialsFlip.Length; i++)
         {
-            MaterialPropertyBlock mpb3 = new MaterialPropertyBlock();
-            mpb3.SetColor("_Color", render.color2);
-            mpb3.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
-            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, j2, materialsFlip[j2], matricesFlip, matricesFlipCount, mpb3, shadowCasting, receiveShadows: true, base.gameObject.layer);
+            MaterialPropertyBlock mpbFlip = new MaterialPropertyBlock();
+            mpbFlip.SetColor("_Color", render.color2);
+            mpbFlip.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i, materialsFlip[i], matricesFlip, matricesFlipCount, mpbFlip, shadowCasting, receiveShadows: true, base.gameObject.layer);
         }
     }
 
@@ -160,19 +160,19 @@ public class KaleidoscopeInstancedRenderer : MonoBehaviour
                 }
             }
         }
-        for (int i2 = 0; i2 < materials.Length; i2++)
+        for (int i = 0; i < materials.Length; i++)
         {
-            MaterialPropertyBlock mpb2 = new MaterialPropertyBlock();
-            mpb2.SetColor("_Color", render.color1);
-            mpb2.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
-            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i2, materials[i2], matrices, matricesCount, mpb2, shadowCasting, receiveShadows: true, base.gameObject.layer);
+            MaterialPropertyBlock mpb = new MaterialPropertyBlock();
+            mpb.SetColor("_Color", render.color1);
+            mpb.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i, materials[i], matrices, matricesCount, mpb, shadowCasting, receiveShadows: true, base.gameObject.layer);
         }
-        for (int j2 = 0; j2 < materialsFlip.Length; j2++)
+        for (int i = 0; i < materialsFlip.Length; i++)
         {
-            MaterialPropertyBlock mpb3 = new MaterialPropertyBlock();
-            mpb3.SetColor("_Color", render.color2);
-            mpb3.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
-            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, j2, materialsFlip[j2], matricesFlip, matricesFlipCount, mpb3, shadowCasting, receiveShadows: true, base.gameObject.layer);
+            MaterialPropertyBlock mpbFlip = new MaterialPropertyBlock();
+            mpbFlip.SetColor("_Color", render.color2);
+            mpbFlip.SetMatrix("_RefMatrix", refMatrix.inverse * base.transform.localToWorldMatrix);
+            Graphics.DrawMeshInstanced(meshFilter.sharedMesh, i, materialsFlip[i], matricesFlip, matricesFlipCount, mpbFlip, shadowCasting, receiveShadows: true, base.gameObject.layer);
         }
     }
 }

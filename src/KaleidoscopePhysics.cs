@@ -5,7 +5,7 @@ public class KaleidoscopePhysics
     {
         KaleidoscopeRender render = KaleidoscopeRender.instance;
         Vector3 locatePos = render.transform.InverseTransformPoint(RepeatMath.GetPositionInReal(position));
-        bool flag = false;
+        bool isHit = false;
         Matrix4x4 renderBounder = Matrix4x4.identity;
         if (render.patternType == KaleidoscopeRender.PatternType.Degree60)
         {
@@ -18,13 +18,13 @@ public class KaleidoscopePhysics
         foreach (Matrix4x4 item in render.GetBaseMatrices())
         {
             Vector3 pt = item.inverse.MultiplyPoint(locatePos);
-            Vector3 sb = renderBounder.MultiplyPoint(pt);
-            if (!(sb.z > 1f || Mathf.Abs(sb.x) > sb.z))
+            Vector3 unitPoint = renderBounder.MultiplyPoint(pt);
+            if (!(unitPoint.z > 1f || Mathf.Abs(unitPoint.x) > unitPoint.z))
             {
                 Collider[] hits = Physics.OverlapSphere(render.transform.TransformPoint(pt), radius, layers);
-                flag |= (hits.Length != 0);
+                isHit |= (hits.Length != 0);
             }
         }
-        return flag;
+        return isHit;
     }
 }

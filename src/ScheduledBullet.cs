@@ -51,10 +51,10 @@ public class ScheduledBullet : Bullet
             }
             if (action == StepAction.WorldSineMove)
             {
-                Vector3 localSpeed2 = step.values[valueIndex];
-                localSpeed2.y = 0f;
-                localSpeed2 *= Mathf.Sin(Mathf.PI * 2f * stepFrame / step.values[valueIndex].y);
-                base.transform.position += localSpeed2 * Time.fixedDeltaTime;
+                Vector3 worldSpeed = step.values[valueIndex];
+                worldSpeed.y = 0f;
+                worldSpeed *= Mathf.Sin(Mathf.PI * 2f * stepFrame / step.values[valueIndex].y);
+                base.transform.position += worldSpeed * Time.fixedDeltaTime;
                 valueIndex++;
             }
         }
@@ -110,21 +110,21 @@ public class ScheduledBullet : Bullet
         {
             return;
         }
-        bool destory = false;
+        bool destroy = false;
         IHittable hittable = other.GetComponentInParent<IHittable>();
         if (hittable != null)
         {
             HitEvent info = new HitEvent();
             if (hittable.OnHit(info) == HitResult.DMG_SUCCESS)
             {
-                destory = true;
+                destroy = true;
             }
         }
         else
         {
-            destory = true;
+            destroy = true;
         }
-        if (destory)
+        if (destroy)
         {
             BulletSystem.Dispose(this, dropItem: false);
         }

@@ -13,7 +13,7 @@ public class HolyHandGrenadeExplosion : MonoBehaviour
     public float damageRadius = 10f;
     public float damageTime = 1f;
     private float timer;
-    private bool damamgedOnce;
+    private bool damagedOnce;
 
     private void OnEnable()
     {
@@ -33,7 +33,7 @@ public class HolyHandGrenadeExplosion : MonoBehaviour
 
     private void Update()
     {
-        if (!damamgedOnce)
+        if (!damagedOnce)
         {
             if (timer < damageTime)
             {
@@ -50,7 +50,7 @@ public class HolyHandGrenadeExplosion : MonoBehaviour
                         HitEvent hitEvent = new HitEvent();
                         hitEvent.direction = direction.normalized;
                         hittable.OnHit(hitEvent);
-                        damamgedOnce = true;
+                        damagedOnce = true;
                     }
                 }
             }
